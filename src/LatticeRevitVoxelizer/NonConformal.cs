@@ -1,5 +1,3 @@
-using Grasshopper.Kernel.Types;
-using Rhino.DocObjects;
 using Rhino.Geometry.Intersect;
 using Rhino.Geometry;
 using System.Runtime.Serialization;
@@ -79,9 +77,9 @@ namespace HullLatticeEmbed
             List<Rhino.Geometry.Box> returnVox = new List<Rhino.Geometry.Box>();
             List<Rhino.Geometry.Box> AllVox = new List<Rhino.Geometry.Box>();
             BoundingBox bb = SolidShell.GetBoundingBox(true);
-            Interval XInter = new Interval(0, bb.Diagonal.X);
-            Interval Yinter = new Interval(0, bb.Diagonal.Y);
-            Interval Zinter = new Interval(0, bb.Diagonal.Z);
+            Interval XInter = new Interval(bb.Min.X, bb.Max.X);
+            Interval Yinter = new Interval(bb.Min.Y, bb.Max.Y);
+            Interval Zinter = new Interval(bb.Min.Z, bb.Max.Z);
             Point3d MinPt = new Point3d(XInter.Min, Yinter.Min, Zinter.Min);
 
             double Xseg = Math.Ceiling(XInter.Length / VoxSize);
@@ -347,13 +345,15 @@ namespace HullLatticeEmbed
             }
             return returnCRV;
         }
+        // The folder LoadGLatticeLib reads the cell library from.
+        public static string GlatticeLibraryFolder = "D://GlatticeLibrary//";
          public static List<Tuple<List<NurbsCurve>, Vector3d>> LoadGLatticeLib(List<Rhino.Geometry.Box> Voxels, double VoxSize) { 
         List<Tuple<List<NurbsCurve>, Vector3d>> returnList = new List<Tuple<List<NurbsCurve>, Vector3d>>();
         List<NurbsCurve> nurbscurves = new List<NurbsCurve>();
             for (int i = 0; i < 198; i++)
             {
-                string nameCurve = "D://GlatticeLibrary//Glattice" + i.ToString() + ".txt";
-                string nameVec = "D://GlatticeLibrary//Gvects" + i.ToString() + ".txt";
+                string nameCurve = GlatticeLibraryFolder + "Glattice" + i.ToString() + ".txt";
+                string nameVec = GlatticeLibraryFolder + "Gvects" + i.ToString() + ".txt";
                 List<NurbsCurve> loadCrvs = LoadGLattices(nameCurve);
                 for (int j = 0; j < loadCrvs.Count; j++) { 
                     loadCrvs[j].Scale(VoxSize);

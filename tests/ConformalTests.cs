@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using HullLatticeEmbed;
+using Rhino.Geometry;
+using Xunit;
+
+namespace Tests
+{
+    public class ConformalTests
+    {
+        // A twisted hull patch of varying thickness, solved as the host solves Conformal.
+        private static List<object>[] Solve(double unitcellType, double strutType, double xsize, double zsize, double ysize)
+        {
+            var outter = NurbsSurface.CreateFromCorners(new Point3d(0, 0, 0), new Point3d(12, 0, 2), new Point3d(12, 9, 0), new Point3d(0, 9, 3));
+            var inner = NurbsSurface.CreateFromCorners(new Point3d(1, 1, -2), new Point3d(11, 1.5, -1), new Point3d(11, 8, -3), new Point3d(0.5, 8, -1.5));
+            return new Conformal().Solve(outter, inner, unitcellType, strutType, xsize, zsize, ysize);
+        }
+
+        // Each strut of cell c (struts are listed cell by cell) starts and ends on a corner of c.
+        private static void AssertStrutsJoinCellCorners(List<object>[] outputs, int strutsPerCell)
+        {
+            var points = outputs[1].Cast<Point3d>().ToList();
+            var struts = outputs[3].Cast<NurbsCurve>().ToList();
+            Assert.Equal(points.Count / 8 * strutsPerCell, struts.Count);
+            for (int s = 0; s < struts.Count; s++)
+            {
+                var corners = points.Skip(s / strutsPerCell * 8).Take(8).ToList();
+                Assert.Contains(corners, p => p.DistanceTo(struts[s].PointAtStart) < 1e-9);
+                Assert.Contains(corners, p => p.DistanceTo(struts[s].PointAtEnd) < 1e-9);
+            }
+        }
+
+        [Fact]
+        public void BccLinesFillTwoByTwoByOneCells()
+        {
+            var outputs = Solve(1, 1, 3, 3, 2);
+
+            Assert.Equal(2, outputs[0].Count);
+            Assert.Equal(32, outputs[1].Count);
+            Assert.Equal(48, outputs[2].Count);
+            AssertStrutsJoinCellCorners(outputs, 28);
+        }
+
+        [Theory]
+        [InlineData(2, 1, 64)]
+        [InlineData(1, 2, 28)]
+        [InlineData(2, 2, 64)]
+        public void FccAndArcStrutsJoinCellCorners(double unitcellType, double strutType, int strutsPerCell)
+        {
+            var outputs = Solve(unitcellType, strutType, 3, 3, 2);
+
+            AssertStrutsJoinCellCorners(outputs, strutsPerCell);
+            if (strutType == 2)
+            {
+                Assert.All(outputs[3].Cast<NurbsCurve>(), c => Assert.True(c.GetLength() > c.PointAtStart.DistanceTo(c.PointAtEnd) + 1e-6));
+            }
+        }
+
+        [Fact]
+        public void SizeOfZeroLeavesEveryOutputUnset()
+        {
+            Assert.All(Solve(1, 1, 3, 0, 2), Assert.Null);
+        }
+    }
+}
