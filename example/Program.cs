@@ -24,10 +24,7 @@ namespace Example
                     Load();
                     break;
                 case "conformal":
-                    // A curved hull patch: both surfaces twisted, and the thickness varies, so no cell face is flat.
-                    var outter = NurbsSurface.CreateFromCorners(new Point3d(0, 0, 0), new Point3d(12, 0, 2), new Point3d(12, 9, 0), new Point3d(0, 9, 3));
-                    var inner = NurbsSurface.CreateFromCorners(new Point3d(1, 1, -2), new Point3d(11, 1.5, -1), new Point3d(11, 8, -3), new Point3d(0.5, 8, -1.5));
-                    Print(new Conformal(), new object[] { outter, inner }.Concat(numbers.Cast<object>()).ToArray());
+                    Print(new Conformal(), Patch().Concat(numbers.Cast<object>()).ToArray());
                     break;
                 case "nonconformal":
                     Print(new NonConformal(), shell, numbers[0], numbers[1]);
@@ -48,6 +45,13 @@ namespace Example
                     break;
             }
         }
+
+        // A curved hull patch, outer and inner surface: both twisted, and the thickness varies, so no cell face is flat.
+        public static object[] Patch() => new object[]
+        {
+            NurbsSurface.CreateFromCorners(new Point3d(0, 0, 0), new Point3d(12, 0, 2), new Point3d(12, 9, 0), new Point3d(0, 9, 3)),
+            NurbsSurface.CreateFromCorners(new Point3d(1, 1, -2), new Point3d(11, 1.5, -1), new Point3d(11, 8, -3), new Point3d(0.5, 8, -1.5))
+        };
 
         // A skewed hexahedron (a parallelepiped) away from the origin.
         public static Point3d ShellCentre => new Point3d(42.5, 27.5, 15);

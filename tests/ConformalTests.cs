@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Example;
 using HullLatticeEmbed;
 using Rhino.Geometry;
 using Xunit;
@@ -8,12 +9,11 @@ namespace Tests
 {
     public class ConformalTests
     {
-        // A twisted hull patch of varying thickness, solved as the host solves Conformal.
+        // The example's hull patch, solved as the host solves Conformal.
         private static List<object>[] Solve(double unitcellType, double strutType, double xsize, double zsize, double ysize)
         {
-            var outter = NurbsSurface.CreateFromCorners(new Point3d(0, 0, 0), new Point3d(12, 0, 2), new Point3d(12, 9, 0), new Point3d(0, 9, 3));
-            var inner = NurbsSurface.CreateFromCorners(new Point3d(1, 1, -2), new Point3d(11, 1.5, -1), new Point3d(11, 8, -3), new Point3d(0.5, 8, -1.5));
-            return new Conformal().Solve(outter, inner, unitcellType, strutType, xsize, zsize, ysize);
+            var patch = Program.Patch();
+            return new Conformal().Solve(patch[0], patch[1], unitcellType, strutType, xsize, zsize, ysize);
         }
 
         // Each strut of cell c (struts are listed cell by cell) starts and ends on a corner of c.
