@@ -53,9 +53,17 @@ namespace Example
             NurbsSurface.CreateFromCorners(new Point3d(1, 1, -2), new Point3d(11, 1.5, -1), new Point3d(11, 8, -3), new Point3d(0.5, 8, -1.5))
         };
 
-        // A skewed hexahedron (a parallelepiped) away from the origin.
-        public static Point3d ShellCentre => new Point3d(42.5, 27.5, 15);
+        // The shell's centre: a parallelepiped's is its bounding box's.
+        public static Point3d ShellCentre
+        {
+            get
+            {
+                var bb = Shell().GetBoundingBox(true);
+                return (bb.Min + bb.Max) / 2;
+            }
+        }
 
+        // A skewed hexahedron (a parallelepiped) away from the origin.
         public static Brep Shell()
         {
             var o = new Point3d(40, 25, 12);
