@@ -38,13 +38,13 @@ namespace Tests
             Assert.Equal(2, outputs[0].Count);
             Assert.Equal(32, outputs[1].Count);
             Assert.Equal(48, outputs[2].Count);
-            AssertStrutsJoinCellCorners(outputs, 28);
+            AssertStrutsJoinCellCorners(outputs, 4);
         }
 
         [Theory]
-        [InlineData(2, 1, 64)]
-        [InlineData(1, 2, 28)]
-        [InlineData(2, 2, 64)]
+        [InlineData(2, 1, 8)]
+        [InlineData(1, 2, 4)]
+        [InlineData(2, 2, 8)]
         public void FccAndArcStrutsJoinCellCorners(double unitcellType, double strutType, int strutsPerCell)
         {
             var outputs = Solve(unitcellType, strutType, 3, 3, 2);
@@ -54,6 +54,20 @@ namespace Tests
             {
                 Assert.All(outputs[3].Cast<NurbsCurve>(), c => Assert.True(c.GetLength() > c.PointAtStart.DistanceTo(c.PointAtEnd) + 1e-6));
             }
+        }
+
+        // Between two parallel planes every cell is a box: an arc strut through its centre is straight.
+        [Theory]
+        [InlineData(1, 4)]
+        [InlineData(2, 8)]
+        public void ArcStrutsOnAFlatHullAreStraight(double unitcellType, int strutsPerCell)
+        {
+            var outer = NurbsSurface.CreateFromCorners(new Point3d(0, 0, 0), new Point3d(12, 0, 0), new Point3d(12, 9, 0), new Point3d(0, 9, 0));
+            var inner = NurbsSurface.CreateFromCorners(new Point3d(0, 0, -3), new Point3d(12, 0, -3), new Point3d(12, 9, -3), new Point3d(0, 9, -3));
+            var outputs = new Conformal().Solve(outer, inner, unitcellType, 2.0, 3.0, 3.0, 2.0);
+
+            AssertStrutsJoinCellCorners(outputs, strutsPerCell);
+            Assert.All(outputs[3].Cast<NurbsCurve>(), c => Assert.Equal(c.PointAtStart.DistanceTo(c.PointAtEnd), c.GetLength(), 9));
         }
 
         [Fact]

@@ -190,7 +190,7 @@ namespace HullLatticeEmbed
                             {
                                 for (int r0 = 0; r0 < 4; r0++)
                                 {
-                                    if (q == r0) continue;
+                                    if (q != r0) continue;
                                     if (tstype == 1)
                                     {
                                         var line = new Line(unitocellpts[r0], unitocellpts[7 - r0]);
@@ -200,8 +200,7 @@ namespace HullLatticeEmbed
                                     }
                                     else if (tstype == 2)
                                     {
-                                        var arc = new Arc(unitocellpts[r0], centerpt, unitocellpts[7 - r0]);
-                                        var narc = arc.ToNurbsCurve();
+                                        var narc = ArcStrut(unitocellpts[r0], centerpt, unitocellpts[7 - r0]);
                                         latticeModulars.Add(narc);
                                     }
                                 }
@@ -210,8 +209,8 @@ namespace HullLatticeEmbed
                         if (latticeType == 2)
                         {
                             var linesspline = new List<Line>();
-                            var arcsspline = new List<Arc>();
-                            for (int q = 0; q < unitocellpts.Count; q++)
+                            var arcsspline = new List<NurbsCurve>();
+                            for (int q = 0; q < 1; q++)
                             {
                                 if (tstype == 1)
                                 {
@@ -232,8 +231,8 @@ namespace HullLatticeEmbed
                                         cp0 += unitocellpts[w];
                                     }
                                     cp0 /= 4;
-                                    arcsspline.Add(new Arc(unitocellpts[0], cp0, unitocellpts[3]));
-                                    arcsspline.Add(new Arc(unitocellpts[1], cp0, unitocellpts[2]));
+                                    arcsspline.Add(ArcStrut(unitocellpts[0], cp0, unitocellpts[3]));
+                                    arcsspline.Add(ArcStrut(unitocellpts[1], cp0, unitocellpts[2]));
 
                                     var cp1 = new Point3d();
                                     for (int w = 0; w < 7; w += 2)
@@ -241,8 +240,8 @@ namespace HullLatticeEmbed
                                         cp1 += unitocellpts[w];
                                     }
                                     cp1 /= 4;
-                                    arcsspline.Add(new Arc(unitocellpts[2], cp1, unitocellpts[4]));
-                                    arcsspline.Add(new Arc(unitocellpts[0], cp1, unitocellpts[6]));
+                                    arcsspline.Add(ArcStrut(unitocellpts[2], cp1, unitocellpts[4]));
+                                    arcsspline.Add(ArcStrut(unitocellpts[0], cp1, unitocellpts[6]));
 
                                     var cp2 = new Point3d();
                                     for (int w = 1; w < 8; w += 2)
@@ -250,8 +249,8 @@ namespace HullLatticeEmbed
                                         cp2 += unitocellpts[w];
                                     }
                                     cp2 /= 4;
-                                    arcsspline.Add(new Arc(unitocellpts[1], cp2, unitocellpts[7]));
-                                    arcsspline.Add(new Arc(unitocellpts[3], cp2, unitocellpts[5]));
+                                    arcsspline.Add(ArcStrut(unitocellpts[1], cp2, unitocellpts[7]));
+                                    arcsspline.Add(ArcStrut(unitocellpts[3], cp2, unitocellpts[5]));
 
                                     var cp3 = new Point3d();
                                     for (int w = 4; w < 8; w++)
@@ -259,8 +258,8 @@ namespace HullLatticeEmbed
                                         cp3 += unitocellpts[w];
                                     }
                                     cp3 /= 4;
-                                    arcsspline.Add(new Arc(unitocellpts[4], cp3, unitocellpts[7]));
-                                    arcsspline.Add(new Arc(unitocellpts[5], cp3, unitocellpts[6]));
+                                    arcsspline.Add(ArcStrut(unitocellpts[4], cp3, unitocellpts[7]));
+                                    arcsspline.Add(ArcStrut(unitocellpts[5], cp3, unitocellpts[6]));
 
                                 }
                             }
@@ -291,6 +290,15 @@ namespace HullLatticeEmbed
             DA.SetDataList(1, latticePts);
             DA.SetDataList(2, hexs);
             DA.SetDataList(3, latticeModulars);
+        }
+
+        /// <summary>
+        /// The arc strut from start through pointOnInterior to end. On a flat cell the three points are
+        /// collinear and the arc is invalid: the strut is then the straight line from start to end.
+        /// </summary>
+        private static NurbsCurve ArcStrut(Point3d start, Point3d pointOnInterior, Point3d end)
+        {
+            return new Arc(start, pointOnInterior, end).ToNurbsCurve() ?? new Line(start, end).ToNurbsCurve();
         }
 
 
