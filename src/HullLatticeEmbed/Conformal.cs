@@ -64,7 +64,7 @@ namespace HullLatticeEmbed
             Surface innerSurface = null;
 
             double thick = 0.0;
-            double tstype = 0.0;
+            double strutType = 0.0;
             double latticeType = 0.0;
             double xsize = 0.0;
             double ysize = 0.0;
@@ -80,7 +80,7 @@ namespace HullLatticeEmbed
             DA.GetData(0, ref outterSurface);
             DA.GetData(1, ref innerSurface);
             DA.GetData(2, ref latticeType);
-            DA.GetData(3, ref tstype);
+            DA.GetData(3, ref strutType);
             DA.GetData(4, ref xsize);
             DA.GetData(5, ref zsize);
             DA.GetData(6, ref ysize);
@@ -191,14 +191,14 @@ namespace HullLatticeEmbed
                                 for (int r0 = 0; r0 < 4; r0++)
                                 {
                                     if (q != r0) continue;
-                                    if (tstype == 1)
+                                    if (strutType == 1)
                                     {
                                         var line = new Line(unitocellpts[r0], unitocellpts[7 - r0]);
 
                                         var nline = line.ToNurbsCurve();
                                         latticeModulars.Add(nline);
                                     }
-                                    else if (tstype == 2)
+                                    else if (strutType == 2)
                                     {
                                         var narc = ArcStrut(unitocellpts[r0], centerpt, unitocellpts[7 - r0]);
                                         latticeModulars.Add(narc);
@@ -212,7 +212,7 @@ namespace HullLatticeEmbed
                             var arcsspline = new List<NurbsCurve>();
                             for (int q = 0; q < 1; q++)
                             {
-                                if (tstype == 1)
+                                if (strutType == 1)
                                 {
                                     linesspline.Add(new Line(unitocellpts[0], unitocellpts[3]));
                                     linesspline.Add(new Line(unitocellpts[0], unitocellpts[6]));
@@ -223,7 +223,7 @@ namespace HullLatticeEmbed
                                     linesspline.Add(new Line(unitocellpts[4], unitocellpts[7]));
                                     linesspline.Add(new Line(unitocellpts[5], unitocellpts[6]));
                                 }
-                                else if (tstype == 2)
+                                else if (strutType == 2)
                                 {
                                     var cp0 = new Point3d();
                                     for (int w = 0; w < 4; w++)
