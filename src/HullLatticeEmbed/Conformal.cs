@@ -272,8 +272,7 @@ namespace HullLatticeEmbed
 
                             for (int q = 0; q < arcsspline.Count; q++)
                             {
-                                var ac = arcsspline[q].ToNurbsCurve();
-                                latticeModulars.Add(ac);
+                                latticeModulars.Add(arcsspline[q]);
                             }
                         }
 
