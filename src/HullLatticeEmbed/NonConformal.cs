@@ -376,11 +376,9 @@ namespace HullLatticeEmbed
         public static List<NurbsCurve> LoadGLattices(string ModName)
         {
             
-                string file = ModName;
                 System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                System.IO.Stream stream = new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                List<NurbsCurve> lats = new List<NurbsCurve>();
-                lats = (List<NurbsCurve>)formatter.Deserialize(stream);
+                System.IO.Stream stream = new System.IO.FileStream(ModName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                List<NurbsCurve> lats = (List<NurbsCurve>)formatter.Deserialize(stream);
                
                 return lats;
             
@@ -389,11 +387,9 @@ namespace HullLatticeEmbed
         public static Vector3d LoadVects(string ModName)
         {
            
-                string file = ModName;
                 System.Runtime.Serialization.IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                System.IO.Stream stream = new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                Vector3d vects = new Vector3d();
-                vects = (Vector3d)formatter.Deserialize(stream);
+                System.IO.Stream stream = new System.IO.FileStream(ModName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                Vector3d vects = (Vector3d)formatter.Deserialize(stream);
 
                 return vects;
             
